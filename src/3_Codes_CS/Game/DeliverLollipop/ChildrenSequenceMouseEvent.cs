@@ -1,0 +1,8 @@
+using UnityEngine;
+
+using EduUtils.Events;
+
+public class ChildrenSequenceMouseEvent : GenericMouseEvent<Children>
+{
+
+}

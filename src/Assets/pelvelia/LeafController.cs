@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class LeafController : MonoBehaviour
+{
+    public GameObject arrow;
+    public int positionChange;
+    public bool changeDirection;
+}
