@@ -6,6 +6,7 @@ using EduUtils;
 using EduUtils.Events;
 using EduUtils.Visual;
 using EduUtils.Sound;
+using Visual = EduUtils.Visual;
 
 public class ColorizeWorm : FendeTo_MainGameScript
 {

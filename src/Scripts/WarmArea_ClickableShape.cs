@@ -1,5 +1,6 @@
 using DG.Tweening;
 using EduUtils.Events;
+using EduUtils.Visual;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -6,7 +6,6 @@ using EduUtils.Sound;
 using EduUtils.Interface;
 using EduUtils.Interface.Events;
 using EduUtils.Interface.Navigation;
-using EduUtils.Timer;
 using EduUtils.Visual.FadeScreen;
 
 /// <summary>

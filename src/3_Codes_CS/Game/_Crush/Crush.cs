@@ -177,8 +177,15 @@ public class Crush : FendeTo_MainGameScript
         }
     }
 
+    private GameObject selectedCell;
+
     private void selectCell(GameObject cell)
     {
+        if (selectedCell != null)
+            selectedCell.GetComponent<SpriteRenderer>().sprite = normalCell;
+        selectedCell = cell;
+        if (cell != null)
+            cell.GetComponent<SpriteRenderer>().sprite = highlightCell;
     }
 
     private bool canGoDown(GridPoint target)
