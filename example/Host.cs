@@ -1,6 +1,7 @@
 // The host's part, shared by the start and the tests: what a Unity scene file would hold (objects, sprites, colliders,
 // sequences, prefabs, clips) and a child's pointer and patience (clicks, frames).
 using System;
+using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using EduUtils.GameUtil;
@@ -10,6 +11,9 @@ using UnityEngine.SceneManagement;
 
 public static class Host
 {
+    // the timers of Task.Delay need a free pool thread while the frame loop sleeps
+    static Host() => ThreadPool.SetMinThreads(8, 8);
+
     public static string Scene => SceneManager.GetActiveScene().name;
 
     /// <summary>Empties the world and loads an empty scene of that name, for the test to fill.</summary>
@@ -97,10 +101,11 @@ public static class Host
     /// for games that await Task.Delay.</summary>
     public static bool Run(Func<bool> until, float seconds = 60, bool realTime = false)
     {
-        for (float end = Time.time + seconds; !until() && Time.time < end;)
+        var clock = Stopwatch.StartNew();
+        for (float start = Time.time; !until() && Time.time < start + seconds;)
         {
             Player.Frame();
-            if (realTime) Thread.Sleep(16);
+            if (realTime) Thread.Sleep(Math.Max(0, (int)((Time.time - start) * 1000 - clock.ElapsedMilliseconds)));
         }
         return until();
     }
