@@ -36,7 +36,7 @@ namespace UnityEngine
                 Input.mousePosition = pointer;
                 Input.down = pressed && !wasPressed;
                 Input.up = !pressed && wasPressed;
-                Input.held = wasPressed = pressed;
+                wasPressed = pressed;
                 context.run();
                 foreach (MonoBehaviour b in live<MonoBehaviour>().Where(b => !b.started).ToList())
                     if (b && b.isActiveAndEnabled && !b.started)
@@ -214,9 +214,8 @@ namespace UnityEngine
 
     public static class Input
     {
-        internal static bool held, down, up;
+        internal static bool down, up;
         public static Vector3 mousePosition { get; internal set; }
-        public static bool GetMouseButton(int button) => held;
         public static bool GetMouseButtonDown(int button) => down;
         public static bool GetMouseButtonUp(int button) => up;
     }
