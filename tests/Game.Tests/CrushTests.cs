@@ -4,6 +4,7 @@ using EduUtils.mijUtil;
 using EduUtils.Visual;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class CrushTests
 {
@@ -66,12 +67,12 @@ public class CrushTests
         generator.candies = new CrushCandyElement[] { Candy(0), Candy(1), Candy(2), Candy(3, true) };
         game.generator = generator;
         game.specialAnimator = Host.Make("eggAnimator").AddComponent<EggAnimator>();
-        game.specialTargetPositions = Scene.Points(2, 6);
-        game.toBottomOutSpecialBeforeEnd = 2;
-        game.scoreToWin = 100;
+        game.specialTargetPositions = Scene.Points(4, 6);
+        game.toBottomOutSpecialBeforeEnd = 4;
+        game.scoreToWin = 9;
         game.progressBar = Host.Make("bar").AddComponent<ScalingBar>();
 
-        bool refused = false;
+        bool refused = false, carried = false;
         int swapped = 0;
         while (Host.Run(() => Host.Scene != "cap2game1" || Settled(game.grid), 20) && Host.Scene == "cap2game1")
         {
@@ -88,10 +89,12 @@ public class CrushTests
             Host.Wait(0.5f);
             Assert.Equal(refused, candy == null || candy.transform.parent != game.grid[p.x][p.y].transform);
             swapped += refused ? 1 : 0;
+            carried |= Object.FindObjectsOfType<AiurelCrushElement>().Any(egg => egg.special && egg.transform.parent == null);
             refused = true;
         }
         Assert.True(swapped > 0);
-        Assert.True(game.progressBar.transform.localScale.x > 0);
+        Assert.True(carried);
+        Assert.Equal(1, game.progressBar.transform.localScale.x);
         Scene.Ended("c2o1g.mp4");
     }
 }
