@@ -8,14 +8,12 @@ namespace EduUtils.Sound
     /// </summary>
     public class SoundClip
     {
-        public readonly AudioClip clip;
-        public readonly string group;
+        readonly AudioClip clip;
         internal AudioSource source;
 
-        internal SoundClip(AudioClip clip, string group)
+        internal SoundClip(AudioClip clip)
         {
             this.clip = clip;
-            this.group = group;
         }
 
         public void Play()
@@ -59,7 +57,7 @@ namespace EduUtils.Sound
 
         public SoundClip addSound(AudioClip clip, string group = "")
         {
-            SoundClip soundClip = new SoundClip(clip, group);
+            SoundClip soundClip = new SoundClip(clip);
             clips.Add(soundClip);
             return soundClip;
         }

@@ -104,15 +104,11 @@ namespace EduUtils.Visual
     /// </summary>
     public class ScalingBar : MonoBehaviour
     {
-        float value;
-
         public float precentage
         {
-            get { return value; }
             set
             {
-                this.value = Math.Clamp(value, 0f, 100f);
-                transform.localScale = new Vector3(this.value / 100f, transform.localScale.y, transform.localScale.z);
+                transform.localScale = new Vector3(Math.Clamp(value, 0f, 100f) / 100f, transform.localScale.y, transform.localScale.z);
             }
         }
     }
