@@ -57,7 +57,8 @@ public class CrushTests
     [Fact]
     public void SwapsThatMakeALineExplodeAndRefillUntilTheGameEnds()
     {
-        Crush game = Scene.Game<Crush>("cap2game1", 1);
+        // seed 2: without the mends to Explode and Update's order, "No moves!" ends it bad while a line pops
+        Crush game = Scene.Game<Crush>("cap2game1", 2);
         game.goodFX = game.popFX = game.badFX = game.clickFX = Host.Clip("fx");
         game.grid = Grid("grid", 0, true);
         game.invisibleGrid = Grid("invisibleGrid", 5, false);

@@ -11,7 +11,7 @@ public class AiurelCrushElement : CrushCandyElement
     public override void Explode()
     {
         matchable = false;
-        isBlocking = true;
+        isFalling = true;
         transform.DOScale(0, 0.3f).OnComplete(explosionEvent.dispatchAnimDoneEvent);
     }
 

@@ -348,6 +348,11 @@ public class Crush : FendeTo_MainGameScript
             candyElements.Remove(candy);
         }
 
+        if (!hasValidMoves && !hasAnim && !this.hasAnim)
+        {
+            Debug.Log("No moves!------------------------------------------------------------");
+            endGame();
+        }
         if (!hasAnim)
         {
             this.hasAnim = false;
@@ -356,11 +361,6 @@ public class Crush : FendeTo_MainGameScript
         else
         {
             this.hasAnim = true;
-        }
-        if (!hasValidMoves && !hasAnim && !this.hasAnim)
-        {
-            Debug.Log("No moves!------------------------------------------------------------");
-            endGame();
         }
     }
 
