@@ -228,7 +228,7 @@ public class GamesPart2Tests
     [Fact]
     public void SeaAnimalsOfTheSpokenKindAreFoundForThreeRounds()
     {
-        MarineAnimalsGame game = Scene.Game<MarineAnimalsGame>("cap3game7");
+        MarineAnimalsGame game = Scene.Game<MarineAnimalsGame>("cap3game7", 52);
         string[] kinds = { "crab", "star", "shell", "urchin", "shark", "whale", "ray" };
         game._clips = kinds.Select(k => Host.Clip(k)).ToArray();
         game.relistenButton = Host.Sprite("relisten", null, 8, 4, true);
@@ -249,6 +249,8 @@ public class GamesPart2Tests
                 wrong = true;
             }
             foreach (ObjectSequence f in fish[true]) Host.Click(f.gameObject);
+            // seed 52: without the mend, round 3 shows fillers of the asked kind
+            Assert.DoesNotContain(fish[true], f => f.gameObject.activeSelf);
         }
         Scene.Ended("c3o7g.mp4");
     }

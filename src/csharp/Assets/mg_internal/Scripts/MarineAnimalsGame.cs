@@ -108,7 +108,7 @@ public class MarineAnimalsGame : FendeTo_MainGameScript
         do
         {
             badFishIndex2 = UnityEngine.Random.Range(0f,1f) <= 0.5f ? rndTopFishType.getRandom() : rndBottomFishType.getRandom();
-        } while(badFishIndex2 == goodFishIndex && badFishIndex2 == badFishIndex1);
+        } while(badFishIndex2 == goodFishIndex || badFishIndex2 == badFishIndex1);
         Debug.Log("badFishIndex2: " + badFishIndex2);
         List<ObjectSequence> goodFishList = new List<ObjectSequence>();
         goodFishCount = UnityEngine.Random.Range(0f, 1f) <= 0.5f ? 2 : 3;
