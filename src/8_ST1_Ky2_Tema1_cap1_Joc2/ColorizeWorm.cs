@@ -45,6 +45,7 @@ public class ColorizeWorm : FendeTo_MainGameScript
     EduUtils.GameUtil.Randomizer rndColor;
 
     List<Visual.ObjectSequence> currentlyColoredCircles;
+    List<Visual.ObjectSequence> circlesUnderPensula = new List<Visual.ObjectSequence>();
 
     float paperOriginalPositionY;
 
@@ -112,7 +113,7 @@ public class ColorizeWorm : FendeTo_MainGameScript
     {
         if (type == MouseEventType.CLICK && canClick)
         {
-            if (target.CurrentChildIndex == 0)
+            if (target.CurrentChildIndex == 0 && !circlesUnderPensula.Contains(target))
             {
                 canOkButtonBeClicked = false;
                 StartPensulaAnimation(target);
@@ -134,12 +135,14 @@ public class ColorizeWorm : FendeTo_MainGameScript
         Destroy(pensula.gameObject, pensulaMoveSpeed * 3);
 
         pensula.setCurrentChildIndex(colorIndex);
+        circlesUnderPensula.Add(target);
 
         pensula.transform.DOMove(target.transform.position, pensulaMoveSpeed).SetEase(Ease.Linear).OnComplete(() =>
         {
             pensula.transform.DOShakePosition(pensulaMoveSpeed / 2, new Vector3(1, 0, 0), 0, 0f).OnComplete(() => 
             {
                 target.setCurrentChildIndex(colorIndex + 1);
+                circlesUnderPensula.Remove(target);
 
                 currentlyColoredCircles.Add(target);
 

@@ -17,11 +17,13 @@ namespace EduUtils.Interface.Events
 
         public readonly EventType eventType;
         public readonly NavigationTargetType targetType;
+        public readonly string target;
 
         public NavigationEventParams(EventType eventType, NavigationTargetType targetType, string target)
         {
             this.eventType = eventType;
             this.targetType = targetType;
+            this.target = target;
         }
     }
 

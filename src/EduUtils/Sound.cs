@@ -51,6 +51,7 @@ namespace EduUtils.Sound
             {
                 instance.StopAll();
                 instance.CleanUp();
+                Object.Destroy(instance.holder);
             }
             instance = null;
         }

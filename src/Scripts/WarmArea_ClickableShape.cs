@@ -52,6 +52,7 @@ public class WarmArea_ClickableShape : ObjectSequence
             _canClick = false;
             _animalRenderer.material = _grayScaleMaterial;
             transform.DOKill();
+            _shapeScaleTween = null;
             transform.localScale = Vector3.one;
             transform.DORotate(new Vector3(0, 0, Random.value <= 0.5f ? -10f : 10f), 0.25f, RotateMode.Fast);
         }

@@ -178,9 +178,6 @@ namespace DG.Tweening
             return tween;
         }
 
-        public static Tweener DOBlendableMoveBy(this Transform t, Vector3 byValue, float duration) =>
-            by(t, () => t.position, v => t.position = v, byValue, duration);
-
         public static Tweener DOBlendableLocalMoveBy(this Transform t, Vector3 byValue, float duration) =>
             by(t, () => t.localPosition, v => t.localPosition = v, byValue, duration);
 

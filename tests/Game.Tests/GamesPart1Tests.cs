@@ -55,7 +55,7 @@ public class GamesPart1Tests
         foreach (SpriteRenderer frame in animal.GetComponentsInChildren<SpriteRenderer>(true)) frame.gameObject.AddComponent<BoxCollider2D>();
         animal._stampPrefab = Host.Prefab(Host.Sprite("stamp").transform);
         game._animalPrefab = Host.Prefab(animal);
-        game._spawnAnimalCount = 4;
+        game._spawnAnimalCount = 5; // one position for each animal
         game._spawnPositions = Scene.Points(5, 0);
         game._owlPosition = Host.Make("owlPosition", null, 0, 3).transform;
         game._checkButton = Host.Sprite("check", null, 0, -4, true);
@@ -85,6 +85,13 @@ public class GamesPart1Tests
     {
         Host.Load("cap1game2");
         ColorizeWorm game = Program.BuildWorm();
+        Host.Run(() => game.paper.position.y < 4.2f);
+        ObjectSequence circle = game.wormCircles[0];
+        Host.Click(circle.gameObject);
+        Host.Click(circle.gameObject); // a second click while the pencil flies sends no second pencil
+        Assert.Single(Object.FindObjectsOfType<ObjectSequence>(), s => s.name.StartsWith("pencil"));
+        Host.Run(() => circle.CurrentChildIndex != 0);
+        Host.Click(circle.gameObject);
         Program.PlayWorm(game, true);
         Assert.Equal(2, Host.LivesLeft(game.lifeHUD));
         Scene.Ended("c1o2g.mp4");
@@ -177,6 +184,8 @@ public class GamesPart1Tests
             Host.Click(target.gameObject);
             Assert.Equal(2, Host.LivesLeft(game.lifeHUD));
             wrong = true;
+            Host.Wait(1.6f);
+            Assert.True(Object.FindObjectsOfType<Bubble>().Length <= 6); // pops during a spawn add no extra bubbles
         }
         Scene.Ended("c2o4g.mp4");
     }
@@ -214,6 +223,7 @@ public class GamesPart1Tests
                 Host.Click((k == 0 ? shown[k] : same[true].Single()).gameObject);
                 Host.Click((k == 0 ? same[true].Single() : shown[k]).gameObject);
                 Host.Wait(1.2f);
+                Assert.Equal(0, same[true].Single().CurrentChild.GetComponent<SpriteRenderer>().sortingOrder); // the flown bird is no longer on top
             }
             Host.Wait(3.2f);
         }

@@ -80,6 +80,7 @@ public class Children : ObjectSequence
     {
 
         if (_isSelected) return;
+        _isSelected = true;
         _targetRenderer = _state == ChildState.ACTIVED_CHILD_WITHOUT_SLEIGH ? ChildSequence.GetComponent<SpriteRenderer>() : _sleigh.GetComponent<SpriteRenderer>();
         // Mostrar que se puede entregar ese regalo:
         _targetRenderer.DOFade(0.5f, 0.25f);

@@ -330,7 +330,7 @@ public class Crush : FendeTo_MainGameScript
                     candy.transform.parent = grid[candy.position.x][candy.position.y].transform;
                     candy.isFalling = true;
                     var temp = candy;
-                    candy.transform.DOBlendableMoveBy(Vector3.zero - candy.transform.localPosition, timeCalc.calcTime(candy.transform.localPosition, Vector3.zero))
+                    candy.transform.DOBlendableLocalMoveBy(Vector3.zero - candy.transform.localPosition, timeCalc.calcTime(candy.transform.localPosition, Vector3.zero))
                         .SetEase(Ease.Linear)
                         .OnComplete(() =>
                         {
@@ -577,7 +577,7 @@ public class Crush : FendeTo_MainGameScript
                 cell.GetOrAddComponent<MouseEventSystem>().MouseEvent -= cellClick;
             }
         }
-        if (hasMoves)
+        if (hasMoves || score >= scoreToWin)
         {
             Debug.Log("end game good");
             sManager.Play(goodFXClip);

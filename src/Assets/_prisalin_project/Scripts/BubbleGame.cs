@@ -41,10 +41,9 @@ public class BubbleGame : FendeTo_MainGameScript
 
     IEnumerator SpawnBubbles()
     {
-        int bubbleCount = _spawnedBubbles.Count;   //Start counting from the bubbles that are still alive
         _spawnCount = 6;
 
-        while (bubbleCount < _spawnCount)   //Loop to create x amount of bubbles
+        while (_spawnedBubbles.Count < _spawnCount)   //Loop to create x amount of bubbles, counting the ones still alive
         {
             Bubble bubble = Instantiate(_bubblePrefab); //Create an instance of the prefab
             bubble.transform.position = _spawnPoint.position;   //Set its position to the spawn point
@@ -61,7 +60,6 @@ public class BubbleGame : FendeTo_MainGameScript
             bubble.InitBubble(_destinations, 0.6f, forceSpawnAngry, forceSpawnHappy);   //Init the bubble
 
             _spawnedBubbles.Add(bubble);    //Add the bubble to the list of alive bubbles
-            bubbleCount++;  //Go to the next loop
 
             bubble.OnClick += OnBubbleClick;    //Subscribe to the onclick event of the bubble
 

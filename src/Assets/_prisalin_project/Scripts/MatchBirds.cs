@@ -306,6 +306,7 @@ public class MatchBirds : FendeTo_MainGameScript
                     }
 
                     target.CurrentChild.GetComponent<SpriteRenderer>().sortingOrder = 1; //Set the sortorder thingy of the bird so that it is on top of other birds
+                    downBirdClicked = target;   //The flying bird, so that its sortorder is reset when it is done flying
 
                     target.transform
                         .DOMove(targetBirdPosition, birdMoveTime)

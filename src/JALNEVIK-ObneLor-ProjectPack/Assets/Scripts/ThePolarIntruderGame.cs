@@ -103,7 +103,7 @@ public class ThePolarIntruderGame : FendeTo_MainGameScript
         _intruderCount = (Random.value <= 0.5f ? 1 : 2);
 
 
-        while (index <= _spawnAnimalCount)
+        while (index < _spawnAnimalCount)
         {
             ClickableAnimal animal = Instantiate(_animalPrefab);
 

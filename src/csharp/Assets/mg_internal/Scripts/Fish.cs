@@ -78,7 +78,7 @@ public class Fish : ObjectSequence
         this._fishInstance.sortingLayerName = "foreground3";
         float pos = 14;
         TimeCalculator tc = new TimeCalculator(5f, 0.5f);
-        float scaledTime = tc.calcTime(transform.position, new Vector3(pos, transform.position.y));
+        float scaledTime = tc.calcTime(transform.position, new Vector3(pos * direction, transform.position.y));
         transform.DOMoveX(pos * direction, scaledTime).SetEase(Ease.Linear);
         //await
         await Task.Delay((int)(scaledTime * 1000f));
