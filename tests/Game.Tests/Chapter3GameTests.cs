@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-public class GamesPart2Tests
+public class Chapter3GameTests
 {
     static TurtleStoneJump Turtle(float chanceForGoodSign)
     {

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-public class GamesPart1Tests
+public class Chapter1And2GameTests
 {
     static ObjectSequence Nested(ObjectSequence sequence, params string[] frames)
     {
