@@ -117,40 +117,40 @@ public class Crush : FendeTo_MainGameScript
                 {
                     if (grid.isNeighbor(candy.position, selectedCandy.position))
                     {
-                        var meh = false;
+                        var selectedCandyMatches = false;
                         foreach (var direction in System.Enum.GetValues(typeof(CheckDirection)))
                         {
                             var elements = getElements(candy.position, (CheckDirection)direction);
                             if (!elements.Contains(selectedCandy))
                                 elements.Add(selectedCandy);
-                            if (isMatch(elements)) meh = true;
+                            if (isMatch(elements)) selectedCandyMatches = true;
                         }
 
-                        var meh2 = false;
+                        var candyMatches = false;
                         foreach (var direction in System.Enum.GetValues(typeof(CheckDirection)))
                         {
                             var elements = getElements(selectedCandy.position, (CheckDirection)direction);
                             if (!elements.Contains(candy))
                                 elements.Add(candy);
-                            if (isMatch(elements)) meh2 = true;
+                            if (isMatch(elements)) candyMatches = true;
                         }
 
-                        if (meh || meh2)
+                        if (selectedCandyMatches || candyMatches)
                         {
                             selectedCandy.UnSelected();
-                            Transform piarent = selectedCandy.transform.parent;
+                            Transform selectedParent = selectedCandy.transform.parent;
                             selectedCandy.transform.parent = candy.transform.parent;
-                            candy.transform.parent = piarent;
+                            candy.transform.parent = selectedParent;
 
                             selectedCandy.target = candy.position;
                             candy.target = selectedCandy.position;
-                            if (meh && !meh2)
+                            if (selectedCandyMatches && !candyMatches)
                                 selectedCandy.willMoveToMatch = true;
 
-                            if (meh2 && !meh)
+                            if (candyMatches && !selectedCandyMatches)
                                 candy.willMoveToMatch = true;
 
-                            if (meh && meh2)
+                            if (selectedCandyMatches && candyMatches)
                             {
                                 selectedCandy.willMoveToMatch = true;
                                 candy.willMoveToMatch = true;
@@ -236,19 +236,18 @@ public class Crush : FendeTo_MainGameScript
                 candy.isFalling = true;
                 candy.transform.parent = grid[candy.target.x][candy.target.y].transform;
                 candy.position = candy.target;
-                var temp = candy;
                 candy.transform.DOBlendableLocalMoveBy(Vector3.zero - candy.transform.localPosition, timeCalc.calcTime(candy.transform.localPosition, Vector3.zero))
                     .SetEase(Ease.Linear)
                     .OnComplete(() =>
                     {
-                        doneFall(temp);
+                        doneFall(candy);
                     });
             }
             else if (!hasValidMoves)
             {
                 hasValidMoves = checkHasValidMoves(candy);
             }
-            List<CrushCandyElement> matchable = getMach(candy, null);
+            List<CrushCandyElement> matchable = getMatch(candy, null);
             if (matchable.Count >= 3)
             {
                 match = matchable;
@@ -263,7 +262,7 @@ public class Crush : FendeTo_MainGameScript
             foreach (var candy in match)
             {
                 mult++;
-                (candy as AiurelCrushElement).Explode();
+                candy.Explode();
                 ((candy as AiurelCrushElement).explosionEvent).AnimDone += removeMe;
             }
             if (mult == 4)
@@ -329,12 +328,11 @@ public class Crush : FendeTo_MainGameScript
                     candy.position = candy.target;
                     candy.transform.parent = grid[candy.position.x][candy.position.y].transform;
                     candy.isFalling = true;
-                    var temp = candy;
                     candy.transform.DOBlendableLocalMoveBy(Vector3.zero - candy.transform.localPosition, timeCalc.calcTime(candy.transform.localPosition, Vector3.zero))
                         .SetEase(Ease.Linear)
                         .OnComplete(() =>
                         {
-                            doneFall(temp);
+                            doneFall(candy);
                         });
                 }
             }
@@ -521,7 +519,7 @@ public class Crush : FendeTo_MainGameScript
         return true;
     }
 
-    private List<CrushCandyElement> getMach(CrushCandyElement element, List<CrushCandyElement> elements)
+    private List<CrushCandyElement> getMatch(CrushCandyElement element, List<CrushCandyElement> elements)
     {
         if (elements == null)
             elements = new List<CrushCandyElement>();
@@ -540,7 +538,7 @@ public class Crush : FendeTo_MainGameScript
             if (!elements.Contains(m) && !m.isFalling)
             {
                 elements.Add(m);
-                getMach(m, elements);
+                getMatch(m, elements);
             }
         }
         return elements;
