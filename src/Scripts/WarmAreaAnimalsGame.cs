@@ -245,8 +245,6 @@ public class WarmAreaAnimalsGame : FendeTo_MainGameScript
         foreach (Transform t in array)
         {
             Vector3 pos = t.position;
-            Quaternion rot = t.rotation;
-            Vector3 scale = t.localScale;
 
             switch (axis)
             {
